@@ -19,7 +19,13 @@ namespace StockControl.ControlItems
         public event EventHandler OnArrowPressed;     // Fired when Up or Down is pressed on this item
         public event EventHandler OnSelect;           // Fired when this item gets clicked, or Enter is pressed on it
 
-        private DataRow _row;
+        // The values are copied from the row, since the model clears its rows before new data comes
+        private Image _image;
+        private string _title;
+        private string _link;
+        private string _price;
+        private string _location;
+        private string _category;
         private bool _selected;
 
         /// <summary>
@@ -30,7 +36,12 @@ namespace StockControl.ControlItems
         public CustomListItem(DataRow row)
             : base()
         {
-            _row = row;
+            _image = row["image"] as Image;
+            _title = row["title"] as string;
+            _link = row["link"] as string;
+            _price = row["price"] as string;
+            _location = row["location"] as string;
+            _category = row["category"] as string;
             _selected = false;
             Padding = new Padding(0, 0, 0, 0);
             Margin = new Padding(0, 0, 0, 0);
@@ -91,11 +102,11 @@ namespace StockControl.ControlItems
                 return;
 
             ItemSelectedEventArgs args = new ItemSelectedEventArgs();
-            args.url = _row["link"] as string;
-            args.title = _row["title"] as string;
-            args.price = _row["price"] as string;
-            args.location = _row["location"] as string;
-            args.category = _row["category"] as string;
+            args.url = _link;
+            args.title = _title;
+            args.price = _price;
+            args.location = _location;
+            args.category = _category;
             OnSelect(this, args);
         }
 
@@ -110,20 +121,19 @@ namespace StockControl.ControlItems
 
             // The image on the left, then the texts beside it, one line each
             int imageSize = Height - 8;
-            Image image = _row["image"] as Image;
-            if (image != null)
-                e.Graphics.DrawImage(image, new Rectangle(4, 4, imageSize, imageSize));
+            if (_image != null)
+                e.Graphics.DrawImage(_image, new Rectangle(4, 4, imageSize, imageSize));
 
             Brush foreBrush = new SolidBrush(foreColor);
             float xPos = imageSize + 10;
             float yPos = 2;
             Font titleFont = new Font(Font, FontStyle.Bold);
-            e.Graphics.DrawString(_row["title"] as string, titleFont, foreBrush, new PointF(xPos, yPos));
+            e.Graphics.DrawString(_title, titleFont, foreBrush, new PointF(xPos, yPos));
             titleFont.Dispose();
             yPos += FontHeight + 2;
-            e.Graphics.DrawString(_row["price"] as string, Font, foreBrush, new PointF(xPos, yPos));
+            e.Graphics.DrawString(_price, Font, foreBrush, new PointF(xPos, yPos));
             yPos += FontHeight + 2;
-            e.Graphics.DrawString(_row["location"] + ", " + _row["category"], Font, foreBrush, new PointF(xPos, yPos));
+            e.Graphics.DrawString(_location + ", " + _category, Font, foreBrush, new PointF(xPos, yPos));
             foreBrush.Dispose();
 
             Pen bottomBorder = new Pen(Color.LightGray, 1);

@@ -17,6 +17,7 @@ namespace StockControl.StockProvider
     public class Search : SoapHttpClientProtocol
     {
         private SendOrPostCallback _getAdsFromAppOperationCompleted;
+        private SendOrPostCallback _adClickedOperationCompleted;
 
         public event GetAdsFromAppCompletedEventHandler GetAdsFromAppCompleted;
 
@@ -60,7 +61,15 @@ namespace StockControl.StockProvider
 
         public void AdClickedAsync(string password, string machineID, string url, int appID)
         {
-            InvokeAsync("AdClicked", new object[] { password, machineID, url, appID }, null, null);
+            if (_adClickedOperationCompleted == null)
+                _adClickedOperationCompleted = new SendOrPostCallback(OnAdClickedOperationCompleted);
+
+            InvokeAsync("AdClicked", new object[] { password, machineID, url, appID }, _adClickedOperationCompleted, null);
+        }
+
+        private void OnAdClickedOperationCompleted(object arg)
+        {
+            // The completion must be posted somewhere, but nobody waits for the click report
         }
     }
 
