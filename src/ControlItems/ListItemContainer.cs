@@ -280,6 +280,20 @@ namespace StockControl.ControlItems
         }
 
         /// <summary>
+        /// The timers are stopped with the container, since their ticks need its Parent
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                _scrollTimer.Dispose();
+                _animationTimer.Dispose();
+            }
+
+            base.Dispose(disposing);
+        }
+
+        /// <summary>
         /// This method finds the item that is first in view AND that is not partially visible
         /// </summary>
         private CustomListItem GetFirstItemInView()
