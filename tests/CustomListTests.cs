@@ -45,53 +45,65 @@ namespace StockControl.Tests
         [Fact]
         public void StickyAdsLandInTheFixedContainerAndTheOthersInTheScrollingOne()
         {
-            using (Form form = ShowList())
+            Helpers.OnUiThread(() =>
             {
-                Assert.Single(FixedContainer(form).Controls);
-                Assert.Equal(2, ScrollContainer(form).Controls.Count);
-            }
+                using (Form form = ShowList())
+                {
+                    Assert.Single(FixedContainer(form).Controls);
+                    Assert.Equal(2, ScrollContainer(form).Controls.Count);
+                }
+            });
         }
 
         [Fact]
         public void ScrollingMovesUpOneItemAtATimeAndAsksAgainAfterTheLast()
         {
-            using (Form form = ShowList())
+            Helpers.OnUiThread(() =>
             {
-                ListItemContainer container = ScrollContainer(form);
-                Control first = container.Controls[0];
+                using (Form form = ShowList())
+                {
+                    ListItemContainer container = ScrollContainer(form);
+                    Control first = container.Controls[0];
 
-                Helpers.WaitFor(() => container.Top == -first.Height);
-                Helpers.WaitFor(() => container.Controls.Count == 2 && container.Controls[0] != first);
-                Assert.Equal(0, container.Top);
-            }
+                    Helpers.WaitFor(() => container.Top == -first.Height);
+                    Helpers.WaitFor(() => container.Controls.Count == 2 && container.Controls[0] != first);
+                    Assert.Equal(0, container.Top);
+                }
+            });
         }
 
         [Fact]
         public void HoveringAnItemPausesTheScrollingAndLeavingResumesIt()
         {
-            using (Form form = ShowList())
+            Helpers.OnUiThread(() =>
             {
-                ListItemContainer container = ScrollContainer(form);
-                Control item = container.Controls[0];
+                using (Form form = ShowList())
+                {
+                    ListItemContainer container = ScrollContainer(form);
+                    Control item = container.Controls[0];
 
-                Helpers.Raise(item, "OnMouseEnter", EventArgs.Empty);
-                Helpers.Pump(2500);
-                Assert.Equal(0, container.Top);
+                    Helpers.Raise(item, "OnMouseEnter", EventArgs.Empty);
+                    Helpers.Pump(2500);
+                    Assert.Equal(0, container.Top);
 
-                Helpers.Raise(item, "OnMouseLeave", EventArgs.Empty);
-                Helpers.WaitFor(() => container.Top < 0);
-            }
+                    Helpers.Raise(item, "OnMouseLeave", EventArgs.Empty);
+                    Helpers.WaitFor(() => container.Top < 0);
+                }
+            });
         }
 
         [Fact]
         public void ClickReachesTheServiceWithTheAdsLink()
         {
-            using (Form form = ShowList())
+            Helpers.OnUiThread(() =>
             {
-                Helpers.Raise(ScrollContainer(form).Controls[0], "OnClick", EventArgs.Empty);
+                using (Form form = ShowList())
+                {
+                    Helpers.Raise(ScrollContainer(form).Controls[0], "OnClick", EventArgs.Empty);
 
-                Helpers.WaitFor(() => Helpers.ServiceOutput().Contains("AdClicked password=secret machineID=machine1 url=http://ads.example/4 appID=3"));
-            }
+                    Helpers.WaitFor(() => Helpers.ServiceOutput().Contains("AdClicked password=secret machineID=machine1 url=http://ads.example/4 appID=3"));
+                }
+            });
         }
     }
 }

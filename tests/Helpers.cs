@@ -1,7 +1,9 @@
 using System;
 
+using System.Collections.Concurrent;
 using System.IO;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -15,6 +17,10 @@ namespace StockControl.Tests
     {
         public static readonly string Password = "secret";
 
+        // Mono posts the async completions of every control to the thread that made the first control,
+        // while xunit may move from thread to thread between tests, so all the controls live on this one
+        private static readonly BlockingCollection<Action> _uiWork = StartUiThread();
+
         public static string ServiceUrl
         {
             get { return Environment.GetEnvironmentVariable("SEARCH_URL"); }
@@ -26,6 +32,47 @@ namespace StockControl.Tests
         public static string ServiceOutput()
         {
             return File.ReadAllText(Environment.GetEnvironmentVariable("SEARCH_LOG"));
+        }
+
+        private static BlockingCollection<Action> StartUiThread()
+        {
+            BlockingCollection<Action> work = new BlockingCollection<Action>();
+            Thread thread = new Thread(() =>
+            {
+                foreach (Action action in work.GetConsumingEnumerable())
+                    action();
+            });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            return work;
+        }
+
+        /// <summary>
+        /// Runs a test that makes controls on the thread of all the tests' controls, and throws what it threw
+        /// </summary>
+        public static void OnUiThread(Action test)
+        {
+            ExceptionDispatchInfo error = null;
+            using (ManualResetEventSlim done = new ManualResetEventSlim())
+            {
+                _uiWork.Add(() =>
+                {
+                    try
+                    {
+                        test();
+                    }
+                    catch (Exception e)
+                    {
+                        error = ExceptionDispatchInfo.Capture(e);
+                    }
+                    done.Set();
+                });
+                done.Wait();
+            }
+
+            if (error != null)
+                error.Throw();
         }
 
         /// <summary>

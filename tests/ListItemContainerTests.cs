@@ -24,48 +24,54 @@ namespace StockControl.Tests
         [Fact]
         public void ArrowKeysMoveTheSelectionAndHandItToTheOtherContainerAtTheEnd()
         {
-            using (Form form = new Form())
+            Helpers.OnUiThread(() =>
             {
-                ListItemContainer fixedContainer = new ListItemContainer(false);
-                ListItemContainer scrollContainer = new ListItemContainer(true);
-                Panel band = new Panel();
-                band.Top = 200;
-                band.Controls.Add(scrollContainer);
-                form.Controls.Add(fixedContainer);
-                form.Controls.Add(band);
-                fixedContainer.SetOther(scrollContainer);
-                scrollContainer.SetOther(fixedContainer);
-                CustomListItem first = AddItem(fixedContainer, "1");
-                CustomListItem last = AddItem(fixedContainer, "2");
-                CustomListItem scrolling = AddItem(scrollContainer, "3");
-                AddItem(scrollContainer, "4");
+                using (Form form = new Form())
+                {
+                    ListItemContainer fixedContainer = new ListItemContainer(false);
+                    ListItemContainer scrollContainer = new ListItemContainer(true);
+                    Panel band = new Panel();
+                    band.Top = 200;
+                    band.Controls.Add(scrollContainer);
+                    form.Controls.Add(fixedContainer);
+                    form.Controls.Add(band);
+                    fixedContainer.SetOther(scrollContainer);
+                    scrollContainer.SetOther(fixedContainer);
+                    CustomListItem first = AddItem(fixedContainer, "1");
+                    CustomListItem last = AddItem(fixedContainer, "2");
+                    CustomListItem scrolling = AddItem(scrollContainer, "3");
+                    AddItem(scrollContainer, "4");
 
-                first.Selected = true;
-                Helpers.Raise(first, "OnKeyDown", new KeyEventArgs(Keys.Down));
-                Assert.False(first.Selected);
-                Assert.True(last.Selected);
+                    first.Selected = true;
+                    Helpers.Raise(first, "OnKeyDown", new KeyEventArgs(Keys.Down));
+                    Assert.False(first.Selected);
+                    Assert.True(last.Selected);
 
-                Helpers.Raise(last, "OnKeyDown", new KeyEventArgs(Keys.Down));
-                Assert.False(last.Selected);
-                Assert.True(scrolling.Selected);
+                    Helpers.Raise(last, "OnKeyDown", new KeyEventArgs(Keys.Down));
+                    Assert.False(last.Selected);
+                    Assert.True(scrolling.Selected);
 
-                Helpers.Raise(scrolling, "OnKeyDown", new KeyEventArgs(Keys.Up));
-                Assert.False(scrolling.Selected);
-                Assert.True(last.Selected);
-            }
+                    Helpers.Raise(scrolling, "OnKeyDown", new KeyEventArgs(Keys.Up));
+                    Assert.False(scrolling.Selected);
+                    Assert.True(last.Selected);
+                }
+            });
         }
 
         [Fact]
         public void ClickReachesItemSelectedWithTheLink()
         {
-            ListItemContainer container = new ListItemContainer(false);
-            CustomListItem item = AddItem(container, "http://ads.example/clicked");
-            string url = null;
-            container.ItemSelected += (sender, e) => url = ((ItemSelectedEventArgs)e).url;
+            Helpers.OnUiThread(() =>
+            {
+                ListItemContainer container = new ListItemContainer(false);
+                CustomListItem item = AddItem(container, "http://ads.example/clicked");
+                string url = null;
+                container.ItemSelected += (sender, e) => url = ((ItemSelectedEventArgs)e).url;
 
-            Helpers.Raise(item, "OnClick", EventArgs.Empty);
+                Helpers.Raise(item, "OnClick", EventArgs.Empty);
 
-            Assert.Equal("http://ads.example/clicked", url);
+                Assert.Equal("http://ads.example/clicked", url);
+            });
         }
     }
 }
