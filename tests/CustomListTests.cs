@@ -10,8 +10,18 @@ namespace StockControl.Tests
     public class CustomListTests
     {
         /// <summary>
-        /// Shows a CustomList as the example host does, with the ads of York, and waits for them
+        /// Shows a CustomList as the example host does, with the ads of York, waits for them and runs the test
+        /// on the controls' thread
         /// </summary>
+        private static void WithList(Action<Form> test)
+        {
+            Helpers.OnUiThread(() =>
+            {
+                using (Form form = ShowList())
+                    test(form);
+            });
+        }
+
         private static Form ShowList()
         {
             CustomList list = new CustomList();
@@ -45,64 +55,52 @@ namespace StockControl.Tests
         [Fact]
         public void StickyAdsLandInTheFixedContainerAndTheOthersInTheScrollingOne()
         {
-            Helpers.OnUiThread(() =>
+            WithList(form =>
             {
-                using (Form form = ShowList())
-                {
-                    Assert.Single(FixedContainer(form).Controls);
-                    Assert.Equal(2, ScrollContainer(form).Controls.Count);
-                }
+                Assert.Single(FixedContainer(form).Controls);
+                Assert.Equal(2, ScrollContainer(form).Controls.Count);
             });
         }
 
         [Fact]
         public void ScrollingMovesUpOneItemAtATimeAndAsksAgainAfterTheLast()
         {
-            Helpers.OnUiThread(() =>
+            WithList(form =>
             {
-                using (Form form = ShowList())
-                {
-                    ListItemContainer container = ScrollContainer(form);
-                    Control first = container.Controls[0];
+                ListItemContainer container = ScrollContainer(form);
+                Control first = container.Controls[0];
 
-                    Helpers.WaitFor(() => container.Top == -first.Height);
-                    Helpers.WaitFor(() => container.Controls.Count == 2 && container.Controls[0] != first);
-                    Assert.Equal(0, container.Top);
-                }
+                Helpers.WaitFor(() => container.Top == -first.Height);
+                Helpers.WaitFor(() => container.Controls.Count == 2 && container.Controls[0] != first);
+                Assert.Equal(0, container.Top);
             });
         }
 
         [Fact]
         public void HoveringAnItemPausesTheScrollingAndLeavingResumesIt()
         {
-            Helpers.OnUiThread(() =>
+            WithList(form =>
             {
-                using (Form form = ShowList())
-                {
-                    ListItemContainer container = ScrollContainer(form);
-                    Control item = container.Controls[0];
+                ListItemContainer container = ScrollContainer(form);
+                Control item = container.Controls[0];
 
-                    Helpers.Raise(item, "OnMouseEnter", EventArgs.Empty);
-                    Helpers.Pump(2500);
-                    Assert.Equal(0, container.Top);
+                Helpers.Raise(item, "OnMouseEnter", EventArgs.Empty);
+                Helpers.Pump(2500);
+                Assert.Equal(0, container.Top);
 
-                    Helpers.Raise(item, "OnMouseLeave", EventArgs.Empty);
-                    Helpers.WaitFor(() => container.Top < 0);
-                }
+                Helpers.Raise(item, "OnMouseLeave", EventArgs.Empty);
+                Helpers.WaitFor(() => container.Top < 0);
             });
         }
 
         [Fact]
         public void ClickReachesTheServiceWithTheAdsLink()
         {
-            Helpers.OnUiThread(() =>
+            WithList(form =>
             {
-                using (Form form = ShowList())
-                {
-                    Helpers.Raise(ScrollContainer(form).Controls[0], "OnClick", EventArgs.Empty);
+                Helpers.Raise(ScrollContainer(form).Controls[0], "OnClick", EventArgs.Empty);
 
-                    Helpers.WaitFor(() => Helpers.ServiceOutput().Contains("AdClicked password=secret machineID=machine1 url=http://ads.example/4 appID=3"));
-                }
+                Helpers.WaitFor(() => Helpers.ServiceOutput().Contains("AdClicked password=secret machineID=machine1 url=http://ads.example/4 appID=3"));
             });
         }
     }
