@@ -207,10 +207,7 @@ namespace StockControl
         private void _model_ModelRefreshed(object sender, EventArgs e)
         {
             _fixedContainer.ResetContent();
-            _fixedContainer.Height = 0;
             _scrollContainer.ResetContent();
-            _scrollContainer.Top = 0;
-            _scrollContainer.Height = 0;
 
             foreach (DataRow row in _model.DataSource.Rows)
             {

@@ -59,6 +59,29 @@ namespace StockControl.Tests
         }
 
         [Fact]
+        public void ResetContentAfterScrollingStartsTheScrollingOver()
+        {
+            Helpers.OnUiThread(() =>
+            {
+                ListItemContainer container = new ListItemContainer(true);
+                Panel band = new Panel();
+                band.Controls.Add(container);
+                AddItem(container, "1");
+                AddItem(container, "2");
+                container.ScrollItems();
+                Helpers.WaitFor(() => container.Top == -64);
+
+                container.ResetContent();
+                AddItem(container, "3");
+                Assert.Equal(0, container.Top);
+                Assert.Equal(64, container.Height);
+
+                container.ScrollItems();
+                Helpers.WaitFor(() => container.Top == -64);
+            });
+        }
+
+        [Fact]
         public void ClickReachesItemSelectedWithTheLink()
         {
             Helpers.OnUiThread(() =>

@@ -53,7 +53,9 @@ namespace StockControl.ControlItems
         private void SetupHeight()
         {
             // Measure the size of the text
-            SizeF size = CreateGraphics().MeasureString(_title, Font);
+            SizeF size;
+            using (Graphics graphics = CreateGraphics())
+                size = graphics.MeasureString(_title, Font);
 
             // Save that value
             _desiredHeight = (int)size.Height;

@@ -101,13 +101,16 @@ namespace StockControl.ControlItems
         /// </summary>
         public void ResetContent()
         {
-            // Only the controls and timers are reset here. _itemsScrolled and Top keep their
-            // values.
+            // The scrolled offset, the grown height and the scrolled counter start over with the
+            // controls and timers.
             Controls.Clear();
 
             // Reset other attributes
             _scrollTimer.Enabled = false;
             _animationTimer.Enabled = false;
+            _itemsScrolled = 0;
+            Top = 0;
+            Height = 0;
         }
 
         /// <summary>
