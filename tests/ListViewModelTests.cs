@@ -9,7 +9,7 @@ namespace StockControl.Tests
 {
     public class ListViewModelTests
     {
-        private static bool Refresh(ListViewModel model, string password, string keyword, string location, string category)
+        private static void Refresh(ListViewModel model, string password, string keyword, string location, string category)
         {
             bool refreshed = false;
             EventHandler handler = (sender, e) => refreshed = true;
@@ -17,7 +17,6 @@ namespace StockControl.Tests
             model.RefreshData(password, "machine1", 1, location, category, keyword, true);
             Helpers.WaitFor(() => refreshed);
             model.ModelRefreshed -= handler;
-            return refreshed;
         }
 
         [Fact]

@@ -142,12 +142,10 @@ namespace StockControl.ControlItems
             gradBrush.Dispose();
 
             Brush foreBrush = new SolidBrush(ForeColor);
-            float xPos = 0;
-            float yPos = 0;
-            xPos = 2;
+            float xPos = 2;
             // Integer division centres the text vertically, e.g. Height 35 and FontHeight 15 give
             // 17 - 7 = 10.
-            yPos = (float)(Height / 2 - FontHeight / 2);
+            float yPos = Height / 2 - FontHeight / 2;
 
             e.Graphics.DrawString(_title, Font, foreBrush, new PointF(xPos, yPos));
             foreBrush.Dispose();

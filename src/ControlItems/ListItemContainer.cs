@@ -407,7 +407,7 @@ namespace StockControl.ControlItems
                 // I have considered inching it gradually down and up with some velocity however
                 // this might result in the other container getting really close and then the user
                 // can't click on the item he wants.
-                Rectangle parentBounds = (Parent as Control).Bounds;
+                Rectangle parentBounds = Parent.Bounds;
                 // Top is negative while scrolled, so Math.Abs(Top) is the visible band's offset in
                 // container coordinates.
                 Invalidate(new Rectangle(0, Math.Abs(Top), parentBounds.Width, parentBounds.Height), true);  // It is much better to invalidate just the area that we are viewing since that will help speed rendering up significantly
@@ -461,8 +461,6 @@ namespace StockControl.ControlItems
 
         internal void ParentResize(object sender, EventArgs e)
         {
-            Rectangle rc = Parent.ClientRectangle;
-
             // We don't need to parse the event since we know the parent,
             // we only need to make sure that the width is responsive
             Left = 0;

@@ -120,7 +120,7 @@ namespace StockControl.Model
                                 // needs that stream for the lifetime of the image.
                                 MemoryStream ms = new MemoryStream(s.Image);
 
-                                row[1] = new Bitmap((Stream)ms);
+                                row[1] = new Bitmap(ms);
                             }
                             row[2] = s.Title;
                             row[3] = s.Link;
