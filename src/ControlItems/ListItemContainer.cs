@@ -84,7 +84,7 @@ namespace StockControl.ControlItems
         /// <param name="item">The item to add to the list</param>
         public void AddItem(CustomListItem item)
         {
-            item.OnArrowPressed += new EventHandler(item_KeyPress);
+            item.OnArrowPressed += new EventHandler(item_OnArrowPressed);
             item.OnSelect += new EventHandler(item_OnSelect);
             item.Font = Font;
             item.ForeColor = ForeColor;
@@ -470,7 +470,7 @@ namespace StockControl.ControlItems
                 ChildrenNotifySizeChange(this, null);
         }
 
-        private void item_KeyPress(object sender, EventArgs args)
+        private void item_OnArrowPressed(object sender, EventArgs args)
         {
             // This is fired when an item within this container is selected by an arrow key (so we need to append this item to the other container)
             ArrowPressedEventArgs eArgs = args as ArrowPressedEventArgs;
