@@ -104,11 +104,11 @@ namespace StockControl.Model
                         // ads give ids 4 and 5.
                         int i = _dataSource.Rows.Count;
 
-                        foreach (Ad s in arrResults)
+                        foreach (Ad ad in arrResults)
                         {
                             DataRow row = _dataSource.NewRow();
                             row[0] = ++i;
-                            if (s.Image == null)
+                            if (ad.Image == null)
                             {
                                 // Each row gets its own copy of the placeholder image rather than
                                 // sharing the resource instance.
@@ -118,19 +118,19 @@ namespace StockControl.Model
                             {
                                 // The stream is not closed because a Bitmap created from a stream
                                 // needs that stream for the lifetime of the image.
-                                MemoryStream ms = new MemoryStream(s.Image);
+                                MemoryStream ms = new MemoryStream(ad.Image);
 
                                 row[1] = new Bitmap(ms);
                             }
-                            row[2] = s.Title;
-                            row[3] = s.Link;
-                            row[4] = s.Price;
+                            row[2] = ad.Title;
+                            row[3] = ad.Link;
+                            row[4] = ad.Price;
                             // This stores the time the data was received, not a date supplied by
                             // the service.
                             row[5] = DateTime.Now;
-                            row[6] = s.StickFlag;
-                            row[7] = s.Location;
-                            row[8] = s.Category;
+                            row[6] = ad.StickFlag;
+                            row[7] = ad.Location;
+                            row[8] = ad.Category;
 
                             _dataSource.Rows.Add(row);
                         }
